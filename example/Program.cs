@@ -21,7 +21,7 @@ builder.Services.AddSingleton<IContentEvents>(sp => sp.GetRequiredService<InMemo
 
 var app = builder.Build();
 
-// "en" is the default and is configured too, so its cached estimates are evicted on publish.
+// The request picks its culture among the configured ones, else "en".
 var cultures = app.Services.GetRequiredService<IOptions<ReadingTimeOptions>>().Value.CultureSpecificWpm?.Keys.ToArray() ?? [];
 app.UseRequestLocalization(new RequestLocalizationOptions()
     .AddSupportedCultures(cultures)

@@ -50,17 +50,19 @@ public sealed class ReadingTimeCalculatorTests
     }
 
     [Fact]
-    public void Publish_EvictsDefaultAndConfiguredCultureEntries()
+    public void Publish_EvictsEntriesForEveryCachedCulture()
     {
         var calculator = Create();
         calculator.CalculateReadingTime(Page("Short page", "<p>one</p>"));
         calculator.CalculateReadingTime(Page("Short page", "<p>one</p>"), Culture("fr"));
+        calculator.CalculateReadingTime(Page("Short page", "<p>one</p>"), Culture("fr-BE"));
 
         var republished = Page("Short page", "<p>one two</p>");
         _store.Publish(republished);
 
         Assert.Equal(2, calculator.CalculateReadingTime(republished).WordCount);
         Assert.Equal(2, calculator.CalculateReadingTime(republished, Culture("fr")).WordCount);
+        Assert.Equal(2, calculator.CalculateReadingTime(republished, Culture("fr-BE")).WordCount);
     }
 
     [Fact]

@@ -39,6 +39,10 @@ public sealed class ReadingTimeCalculator : IReadingTimeCalculator, IDisposable
     /// not take it.
     /// </summary>
     private readonly object _cacheLock = new();
+    /// <summary>
+    /// Every culture an entry has been cached for, so a publish can evict those entries too.
+    /// </summary>
+    private readonly HashSet<CultureInfo> _cachedCultures = new();
 
     // Pre-compiled regex patterns for better performance
     private static readonly Regex HtmlTagRegex = new(@"<[^>]+>", RegexOptions.Compiled);
@@ -121,6 +125,10 @@ public sealed class ReadingTimeCalculator : IReadingTimeCalculator, IDisposable
             lock (_cacheLock)
             {
                 _cache.Set(cacheKey, result, cacheOptions);
+                if (culture != null)
+                {
+                    _cachedCultures.Add(culture);
+                }
             }
         }
 
@@ -387,9 +395,8 @@ public sealed class ReadingTimeCalculator : IReadingTimeCalculator, IDisposable
             // Also remove culture-specific entries if they exist
             if (_options.CultureSpecificWpm != null)
             {
-                // Only culture names configured as keys are evicted; a key "en" matches entries
-                // cached for culture "en", not "en-US", and entries for unlisted cultures remain
-                // until they expire.
+                // A key "en" matches entries cached for culture "en", not "en-US"; entries for
+                // unlisted cultures are removed below.
                 foreach (var cultureName in _options.CultureSpecificWpm.Keys)
                 {
                     try
@@ -405,6 +412,12 @@ public sealed class ReadingTimeCalculator : IReadingTimeCalculator, IDisposable
                         // Ignore invalid culture names
                     }
                 }
+            }
+
+            // Remove the entries cached for any other culture, such as a region culture
+            foreach (var culture in _cachedCultures)
+            {
+                _cache.Remove(GetCacheKey(e.Content.ContentLink, culture));
             }
         }
     }
